@@ -67,9 +67,10 @@ namespace com.draritec.lib {
 
         // alias for when you don't care about the title
         public static Level Register(string id) {
-            // Returns null when not initialised or the id is a duplicate, which the title
-            // assignment below does not check for.
+            // Returns null when not initialised or the id is a duplicate; Register(id, title) has
+            // already logged why.
             var result = Register(id, string.Empty);
+            if (result == null) { return null; }
             // update title
             result.title = result.number + ": " + id;
             return result;

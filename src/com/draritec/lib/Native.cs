@@ -134,7 +134,7 @@ namespace com.draritec.lib {
             // seconds without asking the user.
             if (Application.isEditor ||
                 (Application.platform != RuntimePlatform.IPhonePlayer)) {
-                Delays.Invoke(UserAuthRequestComplete, 2f, true);
+                Delays.Invoke(UserAuthRequestComplete, 2f, false);
                 return;
             }
             return;
