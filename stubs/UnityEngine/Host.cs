@@ -1,6 +1,6 @@
-// Not Unity, nor a stand-in for one of its classes: the host's controls, which do the engine's
-// part for the examples and tests. They run frames, press keys, set axes, and set the folders
-// and editor mode.
+// Part of the stand-in for Unity, not Unity, and a class of the stand-in's own: the host's
+// controls, which do the engine's part for the examples and tests. They run frames, press keys,
+// set axes, and set the folders and editor mode.
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine {

@@ -15,8 +15,7 @@ namespace UnityEngine.SceneManagement {
     }
 
     public enum LoadSceneMode {
-        Single,
-        Additive
+        Single
     }
 
     public static class SceneManager {
