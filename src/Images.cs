@@ -63,9 +63,9 @@ public static class Images {
 			isStreamingAsset = Build.StreamingAssetExists (id);
 
 			if (persistentDataOnly) {
-				if (File.Exists (id)) {
+				if (!File.Exists (Path.Combine (Application.persistentDataPath, id))) {
 					isMissing = true;
-					isDownloaded = true;
+					isDownloaded = false;
 				}
 				else {
 					isMissing = false;
@@ -90,6 +90,8 @@ public static class Images {
 			if (!isDownloaded) delayedDownload = true;
 
 			if (isDownloading && www != null) {
+				Events.Forget (Events.EVENT_UPDATE, ImagesOnUpdate);
+				isDownloading = false;
 				www.Dispose ();
 				www = null;
 			}
@@ -142,6 +144,7 @@ public static class Images {
 
 			if (!String.IsNullOrEmpty(www.error)) {
 				DevPanel.Log ("Images: Failed to download " + baseURL + id + ": " + www.error);
+				www.Dispose();
 				isMissing = true;
 				if (OnError != null) OnError(this);
 				return;
@@ -156,23 +159,31 @@ public static class Images {
 			}
 			catch (Exception e) {
 				DevPanel.Log ("Images: Cannot create path from " + id + " (" + e.Message +")");
+				www.Dispose();
 				isMissing = true;
 				if (OnError != null) OnError(this);
 				return;
 			}
 
-			if (www.texture.width == 8 && www.texture.height == 8) {
+			// Each read of www.texture makes a new texture, so it is read once and destroyed after the
+			// check.
+			var downloaded = www.texture;
+			if (downloaded.width == 8 && downloaded.height == 8) {
 				DevPanel.Log ("Images: Cannot decode downloaded file " + baseURL + id);
+				UnityEngine.Object.DestroyImmediate(downloaded);
+				www.Dispose();
 				isMissing = true;
 				if (OnError != null) OnError(this);
 				return;
 			}
+			UnityEngine.Object.DestroyImmediate(downloaded);
 
 			try {
 				Directory.CreateDirectory (outFolder);
 			}
 			catch (Exception e) {
 				DevPanel.Log ("Images: Failed to create directory " + outFolder + " (" + e.Message + ")");
+				www.Dispose();
 				isMissing = true;
 				if (OnError != null) OnError(this);
 				return;
@@ -184,12 +195,12 @@ public static class Images {
 			}
 			catch (Exception e) {
 				DevPanel.Log ("Images: Failed to save to " + outFile + " (" + e.Message + ")");
+				www.Dispose();
 				isMissing = true;
 				if (OnError != null) OnError(this);
 				return;
 			}
 
-			UnityEngine.Object.DestroyImmediate(www.texture);
 			www.Dispose();
 
 			// Set only after the file is written, so the flag never claims a download that has no

@@ -219,6 +219,9 @@ namespace UnityEngine {
                     if (component is T componentMatch) { found.Add(componentMatch); }
                 }
             }
+            foreach (var texture in Texture.all) {
+                if (texture is T textureMatch) { found.Add(textureMatch); }
+            }
             return found.ToArray();
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for Unity, not Unity: renderers, materials and textures. Nothing is drawn;
 // Texture2D.LoadImage decodes for real with StbImageSharp.
 using System;
+using System.Collections.Generic;
 using StbImageSharp;
 
 namespace UnityEngine {
@@ -72,8 +73,18 @@ namespace UnityEngine {
     }
 
     public class Texture : Object {
+        internal static readonly List<Texture> all = new List<Texture>();
+
+        public Texture() {
+            all.Add(this);
+        }
+
         public int width { get; protected set; }
         public int height { get; protected set; }
+
+        internal override void OnDestroyed() {
+            all.Remove(this);
+        }
     }
 
     public class Texture2D : Texture {

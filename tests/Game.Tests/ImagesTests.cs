@@ -63,6 +63,7 @@ namespace Game.Tests {
 
         [Fact]
         public void DownloadReplacesThePlaceholderAndStaysDownloadedAfterRestart() {
+            var textures = Resources.FindObjectsOfTypeAll<Texture>().Length;
             Write(served, "pics/b.png", png);
             Images.Register("pics:b.png");
             var placeholder = Placeholder();
@@ -79,6 +80,7 @@ namespace Game.Tests {
             Images.DisposeReplacement(placeholder, "pics:b.png", true);
             Assert.Equal(0, placeholder.transform.childCount);
             Assert.True(placeholder.enabled);
+            Assert.Equal(textures, Resources.FindObjectsOfTypeAll<Texture>().Length);
 
             Restart();
             Images.Init();
@@ -87,12 +89,20 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void StreamingAssetIsShownWithoutDownload() {
+        public void LocalImagesAreShownWithoutDownload() {
             Write(streaming, "s.png", png);
             Images.Register("s.png");
             var placeholder = Placeholder();
             Images.Replace(placeholder, "s.png");
             Assert.Equal("ReplacedImage-s.png", placeholder.transform.GetChild(0).gameObject.name);
+
+            Write(persistent, "p.png", png);
+            Images.RegisterPersistentData("p.png");
+            Images.RegisterPersistentData("absent.png");
+            Images.Replace(placeholder, "p.png");
+            Assert.Equal("ReplacedImage-p.png", placeholder.transform.GetChild(1).gameObject.name);
+            Assert.True(Images.GetInfo("absent.png").isMissing);
+            Assert.False(Images.GetInfo("absent.png").isDownloaded);
         }
 
         [Fact]
@@ -124,6 +134,11 @@ namespace Game.Tests {
             Assert.True(Images.GetInfo("2.png").isDownloading);
             Assert.False(Images.GetInfo("3.png").isDownloading);
             Assert.False(Images.GetInfo("4.png").isDownloading);
+
+            // A download cut short by Deregister stops polling and frees its place in the window.
+            Images.Deregister("1.png");
+            Frames(1);
+            Assert.True(Images.GetInfo("3.png").isDownloading);
         }
     }
 }
