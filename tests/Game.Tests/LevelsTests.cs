@@ -21,7 +21,9 @@ namespace Game.Tests {
 
         [Fact]
         public void CompletionUnlocksTheNextAndSaveUnlocksAhead() {
-            foreach (var id in new[] { "a", "b", "c", "d" }) Levels.Register(id);
+            // idx may skip numbers; the order is still that of registration.
+            var ids = new[] { "a", "b", "c", "d" };
+            for (int i = 0; i < ids.Length; i++) Levels.Register(ids[i]).idx = 10 * (i + 1);
             Assert.Equal(1, Levels.TotalUnlocked());
 
             var a = Levels.Find("a");
@@ -33,6 +35,10 @@ namespace Game.Tests {
             Levels.SaveToPlayerPrefs();
             Assert.False(Levels.Find("c").locked);
             Assert.True(Levels.Find("d").locked);
+
+            Levels.Find("d").completed = true;
+            Assert.True(Levels.Find("d").isFinalLevel);
+            Assert.Equal("c", Levels.Find("d").prev.id);
         }
 
         [Fact]

@@ -153,8 +153,8 @@ namespace com.draritec.lib {
 
 		public bool isFinalLevel {
 			get {
-				// Final means idx equals the number of levels minus one.
-				if (idx == Levels.all.Count-1) return true;
+				// Final means last in registration order; idx may skip numbers.
+				if (Levels.all.IndexOf(this) == Levels.all.Count-1) return true;
 				return false;
 			}
 		

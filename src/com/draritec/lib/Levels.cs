@@ -129,9 +129,9 @@ namespace com.draritec.lib {
         }
         public static Level Next(Level level) {
             if (level == null) { return null; }
-            // idx indexes into all, so it stays valid only because levels are never removed.
-            if (level.idx >= (all.Count-1)) { return null; }
-            return all[level.idx + 1];
+            // The place in all orders levels, not idx, which may skip numbers.
+            if (all.IndexOf(level) >= (all.Count-1)) { return null; }
+            return all[all.IndexOf(level) + 1];
         }
 
         public static Level Prev(string id) {
@@ -139,8 +139,8 @@ namespace com.draritec.lib {
         }
         public static Level Prev(Level level) {
             if (level == null) { return null; }
-            if (level.idx <= 0) { return null; }
-            return all[level.idx - 1];
+            if (all.IndexOf(level) <= 0) { return null; }
+            return all[all.IndexOf(level) - 1];
         }
 
         public static void UnlockAll() {
