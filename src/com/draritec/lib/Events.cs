@@ -155,6 +155,8 @@ namespace com.draritec.lib {
 		}
 
 		public static void ForgetAll () {
+			if (!initialised) Init ();
+
 			foreach (var t in actions.Keys) ForgetAll (t);
 		}
 

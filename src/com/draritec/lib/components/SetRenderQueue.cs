@@ -70,6 +70,7 @@ namespace com.draritec.lib.components {
             // Extra entries on either side are ignored; materials[0] here can overwrite the queue
             // set above.
             for (int i = 0; i < queues.Length && i < rendererComponent.materials.Length; i++) {
+                if (rendererComponent.materials[i] == null) { continue; }
                 rendererComponent.materials[i].renderQueue = queues[i];
             }
         }

@@ -27,6 +27,7 @@ namespace com.draritec.lib.components {
 
             // queues[0] overwrites the value just set from queue when both exist.
             for (int i = 0; i < queues.Length && i < GetComponent<Renderer>().sharedMaterials.Length; i++) {
+                if (GetComponent<Renderer>().sharedMaterials[i] == null) { continue; }
                 GetComponent<Renderer>().sharedMaterials[i].renderQueue = queues[i];
             }
         }
