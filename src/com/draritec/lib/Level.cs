@@ -153,8 +153,8 @@ namespace com.draritec.lib {
 
 		public bool isFinalLevel {
 			get {
-				// Final means last in registration order; idx may skip numbers.
-				if (Levels.all.IndexOf(this) == Levels.all.Count-1) return true;
+				// Final means no level follows in registration order; idx may skip numbers.
+				if (Levels.Next(this) == null) return true;
 				return false;
 			}
 		

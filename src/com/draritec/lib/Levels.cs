@@ -130,8 +130,9 @@ namespace com.draritec.lib {
         public static Level Next(Level level) {
             if (level == null) { return null; }
             // The place in all orders levels, not idx, which may skip numbers.
-            if (all.IndexOf(level) >= (all.Count-1)) { return null; }
-            return all[all.IndexOf(level) + 1];
+            var place = all.IndexOf(level);
+            if (place >= (all.Count-1)) { return null; }
+            return all[place + 1];
         }
 
         public static Level Prev(string id) {
@@ -139,8 +140,9 @@ namespace com.draritec.lib {
         }
         public static Level Prev(Level level) {
             if (level == null) { return null; }
-            if (all.IndexOf(level) <= 0) { return null; }
-            return all[all.IndexOf(level) - 1];
+            var place = all.IndexOf(level);
+            if (place <= 0) { return null; }
+            return all[place - 1];
         }
 
         public static void UnlockAll() {
