@@ -56,8 +56,8 @@ namespace com.draritec.lib
 			// Frames are counted from the first Init, not taken from the engine, so onFrame values
 			// are only meaningful against this counter.
 			frame = 0;
-			Events.Listen("events_update", DelaysOnUpdate, false);
-			Events.Listen("events_scene_changed", DelaysOnSceneChanged, false);
+			Events.Listen(Events.EVENT_UPDATE, DelaysOnUpdate, false);
+			Events.Listen(Events.EVENT_SCENE_CHANGED, DelaysOnSceneChanged, false);
 		}
 		
 		/// <summary>

@@ -313,7 +313,7 @@ namespace com.draritec.lib {
 			// levels_progress_changed event.
 			if (saveNow) {
 				PlayerPrefs.Save ();
-				Events.Send("levels_progress_changed");
+				Events.Send(Levels.EVENT_PROGRESS_CHANGED);
 			}
 
 			dirty = false;
