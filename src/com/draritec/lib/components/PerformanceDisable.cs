@@ -12,7 +12,7 @@ namespace com.draritec.lib.components {
         /// Applies the current quality once at start, then again on each change event.
         /// </summary>
         void Start () {
-            Events.Listen("PerformanceChanged", OnPerformanceChange, /* once: */ false);
+            Events.Listen("PerformanceChanged", OnPerformanceChange, /* autoCleanup: */ false);
             OnPerformanceChange();
         }
         
